@@ -29,6 +29,11 @@ public class Corousel : MonoBehaviour
     public int spaceBetweenProfileImages = 30;
     private bool canSwipe;
 
+    private void Start()
+    {
+        wide = introImages[0].sizeDelta.x;
+    }
+
     private void Update()
     {
         lerpTimer += Time.deltaTime;

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kinds of screen a script can be told it sits on.
+/// </summary>
+public enum TypeScreen
+{
+    Menu,
+    Farm,
+    Briefing
+}
