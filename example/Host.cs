@@ -19,9 +19,11 @@ public class Host
 {
     public const float Frame = 0.1f;
     public bool Quit { get; private set; }
-    private List<Button> listed = new List<Button>();
+    private List<Button> listed;
 
     /// <summary>Copies the save into a new data folder, seeds the server and opens the first scene.</summary>
+    public string DataFolder => Application.persistentDataPath;
+
     public Host(string contractsPath, string savePath, bool granted = false)
     {
         Engine.Reset();
@@ -58,6 +60,7 @@ public class Host
                     return $"waited {words[1]} s";
                 case "drag": return Drag(Number(1), Number(2), Number(3), Number(4));
                 case "key":
+                    if (words[1] != "escape") return "the keys known are: escape";
                     Input.keys.Add(KeyCode.Escape);
                     Steps(1);
                     return Quit ? "the game quit" : "pressed " + words[1];
@@ -128,8 +131,10 @@ public class Host
         return (image.sprite != null ? " <" + image.sprite.name + ">" : "") + color;
     }
 
+    /// <summary>A number counts the buttons as show lists them now.</summary>
     string Click(string name)
     {
+        Show();
         var button = int.TryParse(name, out int n) && n >= 1 && n <= listed.Count ? listed[n - 1]
             : Engine.Roots.SelectMany(Active).Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null && b.gameObject.name == name);
         if (button == null || !button.gameObject.activeInHierarchy) return $"no button {name} on the screen";

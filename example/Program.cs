@@ -10,7 +10,7 @@ if (args.Length < 2 || !File.Exists(args[0]) || !File.Exists(args[1]))
     return 1;
 }
 var host = new Host(args[0], args[1], Array.IndexOf(args, "--granted") >= 0);
-Console.WriteLine("Game started; type help for the commands.");
+Console.WriteLine($"Game started, saving to {host.DataFolder}; type help for the commands.");
 while (!host.Quit)
 {
     Console.Write("> ");

@@ -130,7 +130,7 @@ public class GameTests
         var host = Board();
         FarmController.Instance.Quests[0]._quest.ContractButton.onClick.Invoke();
         host.Run("wait 0.1");
-        Assert.False(Host.Find("Board").transform.GetChild(2).gameObject.activeSelf);
+        Assert.False(FarmController.Instance.PanelBriefing.Panel.activeSelf);
         host.Run("wait 0.3");
         var screen = host.Show();
         foreach (var line in new[] { "Fuel: 25", "Price: 10", "Duration: 01:00:00", "TargetRating: 5", "Cars: 0/2",
@@ -266,7 +266,7 @@ public class GameTests
         OpenCard(host, 13);
         host.Run("click Skip");
         host.Run("click Buy");
-        Assert.False(Host.Find("Board").transform.GetChild(2).gameObject.activeSelf);
+        Assert.False(FarmController.Instance.PanelBriefing.Panel.activeSelf);
         Assert.Equal((1150, 45), (Player.Money, Player.ContractFuel));
         Assert.Equal(("Contract won!", "20"), (Text("Title"), Text("Value")));
         Assert.DoesNotContain(Server().UserData.Contracts, c => c.Id == 13);
