@@ -52,6 +52,16 @@ public class GameTests
         host.Run("wait 0.5");
     }
 
+    /// <summary>Cars 2 and 4 picked for contract 11: 4 stars of the 5 wanted.</summary>
+    static Host TwoCarsOnContract11()
+    {
+        var host = Board();
+        OpenCard(host, 11);
+        host.Run("click Car1");
+        host.Run("click Car3");
+        return host;
+    }
+
     static string Text(string name) => Host.Find(name).GetComponent<Text>().text;
     static DataBase.PlayerData Player => ProfileData.Instance.PlayerData;
     static JObject Saved => JObject.Parse(File.ReadAllText(JsonManager.SavePath));
@@ -79,10 +89,8 @@ public class GameTests
         var before = FarmController.Instance.TimeQuest[2];
         host.Run("wait 3");
         Assert.Equal(before.TotalSeconds - 3, FarmController.Instance.TimeQuest[2].TotalSeconds);
-        Assert.Equal(CarSelectorTime(FarmController.Instance.TimeQuest[2]), cards[2].TimeText.text);
+        Assert.Equal(FarmController.Instance.CarSelector.FormattedTime(FarmController.Instance.TimeQuest[2]), cards[2].TimeText.text);
     }
-
-    static string CarSelectorTime(TimeSpan time) => FarmController.Instance.CarSelector.FormattedTime(time);
 
     [Fact]
     public void UnreachableServerShowsTheErrorAfterTenSecondsAndDestroysTheBoard()
@@ -174,10 +182,7 @@ public class GameTests
     [Fact]
     public void StartSendsTheCarsChargesFuelAndReopensInProgress()
     {
-        var host = Board();
-        OpenCard(host, 11);
-        host.Run("click Car1");
-        host.Run("click Car3");
+        var host = TwoCarsOnContract11();
         host.Run("click Start");
         host.Run("wait 1");
         Assert.Equal(ContractState.InProgress, Server().UserData.Contracts.First(c => c.Id == 11)._state);
@@ -192,10 +197,7 @@ public class GameTests
     [Fact]
     public void StartTheServerRefusesChangesNothing()
     {
-        var host = Board();
-        OpenCard(host, 11);
-        host.Run("click Car1");
-        host.Run("click Car3");
+        var host = TwoCarsOnContract11();
         FirebaseController.StartContract(_ => { }, 11, new[] { 5 }, new[] { 4f });
         host.Run("click Start");
         host.Run("wait 1");

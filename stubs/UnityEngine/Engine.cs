@@ -74,7 +74,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static double timeAsDouble { get; internal set; }
-        public static float time => (float)timeAsDouble;
         public static int frameCount { get; internal set; }
     }
 
@@ -172,7 +171,6 @@ namespace UnityEngine.SceneManagement
         internal readonly string scene;
         public float progress { get; internal set; }
         public bool allowSceneActivation = true;
-        public bool isDone { get; internal set; }
         internal AsyncOperation(string scene) => this.scene = scene;
     }
 
@@ -201,7 +199,6 @@ namespace UnityEngine.SceneManagement
                     loads.Remove(operation);
                     Engine.Load(builders[operation.scene]);
                     operation.progress = 1;
-                    operation.isDone = true;
                 }
             }
         }

@@ -189,7 +189,7 @@ namespace UnityEngine
         public Quaternion rotation;
         public Vector3 localScale = new Vector3(1, 1, 1);
 
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
