@@ -17,10 +17,10 @@ public class ContractCarSelector : MonoBehaviour
 {
     /// <summary>
     /// Index into AllCars and CarSprites of the rightmost visible card. The carousel shows
-    /// AllCars[lengthViewCar - 2..lengthViewCar], so the starting value of 3 shows entries 1, 2 and
-    /// 3.
+    /// AllCars[lengthViewCar - 2..lengthViewCar], so the starting value of 2 shows entries 0, 1 and
+    /// 2.
     /// </summary>
-    public int lengthViewCar = 3;
+    public int lengthViewCar = 2;
     private int CarCount;
 
     public Gradient gradient;
@@ -137,6 +137,7 @@ public class ContractCarSelector : MonoBehaviour
         foreach (Image car in Selector.ChoiseCarImages)
         {
             car.transform.parent.GetComponent<Image>().color = Color.white;
+            car.transform.parent.GetComponent<Button>().interactable = false;
             car.sprite = DefaultSprite;
         }
 
@@ -166,11 +167,11 @@ public class ContractCarSelector : MonoBehaviour
                 Selector.ChoiseCarButtons[i].gameObject.SetActive(false);
         }
 
-        // With fewer than 2 sprites, length is 1, so two cards are still drawn, at lengthViewCar -
-        // 1 and lengthViewCar. The list needs at least lengthViewCar + 1 entries.
-        int length = countSprites < 2 ? 1 : 2;
+        // Card k shows AllCars[lengthViewCar - 2 + k]. length is the number of cards drawn less
+        // one: with fewer than 3 sprites only the first countSprites cards are drawn.
+        int length = Math.Min(countSprites, 3) - 1;
 
-        for (int j = length, k = 0; j >= 0; j--, k++)
+        for (int j = 2, k = 0; j >= 2 - length; j--, k++)
         {
             Selector.AllCarImages[k].sprite = Selector.CarSprites[lengthViewCar - j];
             Selector.AllCarsRatings[k].text = ProfileData.Instance.PlayerData.CarsFixed[DataBase.PlayerData.GetCarKey(AllCars[lengthViewCar - j])].Stars.ToString();
@@ -266,7 +267,7 @@ public class ContractCarSelector : MonoBehaviour
     /// </summary>
     public void OnClickAddCar(int num)
     {
-        if (CarCapacity < lengthChoiseCar)
+        if (CarCapacity < lengthChoiseCar && lengthViewCar - num < AllCars.Count)
         {
 
             ChoiseCars.Add(AllCars[lengthViewCar - num]);
@@ -327,15 +328,15 @@ public class ContractCarSelector : MonoBehaviour
     {
 
         TimeSpan t = TimeSpan.FromSeconds(seconds);
-        // TotalHours is a double, so formatting it with 00 rounds it rather than truncating. For
-        // example, 5400 seconds gives 1.5 hours, which shows as 02:30:00.
-        return $"{t.TotalHours:00}:{t.Minutes:00}:{t.Seconds:00}";
+        // TotalHours is a double, so it is truncated before formatting: 5400 seconds shows as
+        // 01:30:00.
+        return $"{(int)t.TotalHours:00}:{t.Minutes:00}:{t.Seconds:00}";
 
     }
 
     public string FormattedTime(TimeSpan span)
     {
-        return $"{span.TotalHours:00}:{span.Minutes:00}:{span.Seconds:00}";
+        return $"{(int)span.TotalHours:00}:{span.Minutes:00}:{span.Seconds:00}";
     }
 
     public void UpdateText(ContractQuest quest)
@@ -529,6 +530,7 @@ public class ContractCarSelector : MonoBehaviour
             // StartUpdate because IsStart is set.
             FirebaseController.GetContractsData(ContractManager.Instance.GlobalData);
         }
+        else LoadingOverlay.Hide();
 
     }
 
@@ -575,6 +577,7 @@ public class ContractCarSelector : MonoBehaviour
             Default();
             FirebaseController.GetContractsData(ContractManager.Instance.GlobalData);
         }
+        else LoadingOverlay.Hide();
 
     }
 
@@ -614,6 +617,7 @@ public class ContractCarSelector : MonoBehaviour
             IsSkip = true;
             FirebaseController.GetContractsData(ContractManager.Instance.GlobalData);
         }
+        else LoadingOverlay.Hide();
     }
 
     public void SkipUpdate()

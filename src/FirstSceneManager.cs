@@ -95,10 +95,10 @@ public class FirstSceneManager : MonoBehaviour
     private bool shouldShowRequestPermissionRationale()
     {
         Debug.Log("start shouldShowRequestPermissionRationale");
-        var uc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        var currentActivity = uc.GetStatic<AndroidJavaObject>("currentActivity");
+        using var uc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using var currentActivity = uc.GetStatic<AndroidJavaObject>("currentActivity");
 
-        var up = new AndroidJavaClass("android.support.v4.app.ActivityCompat");
+        using var up = new AndroidJavaClass("android.support.v4.app.ActivityCompat");
         bool result = up.CallStatic<bool>("shouldShowRequestPermissionRationale", currentActivity, UniAndroidPermission.GetPermittionStr(AndroidPermission.READ_EXTERNAL_STORAGE));
 
         Debug.Log("shouldShowRequestPermissionRationale resul=" + result);

@@ -57,12 +57,14 @@ public class GameTests
     {
         var host = Board();
         OpenCard(host, 11);
+        host.Run("click Next");
         host.Run("click Car1");
         host.Run("click Car3");
         return host;
     }
 
     static string Text(string name) => Host.Find(name).GetComponent<Text>().text;
+    static string Icon(int card) => Host.Find("Car" + card).transform.GetChild(0).GetComponent<Image>().sprite?.name;
     static DataBase.PlayerData Player => ProfileData.Instance.PlayerData;
     static JObject Saved => JObject.Parse(File.ReadAllText(JsonManager.SavePath));
 
@@ -133,6 +135,22 @@ public class GameTests
     }
 
     [Fact]
+    public void CompletedContractsFreeTheirOwnSlots()
+    {
+        var middle = Variant("contracts.json", c =>
+        {
+            var won = c["UserData"]["Contracts"][3];
+            won.Remove();
+            ((JArray)c["UserData"]["Contracts"]).Insert(1, won);
+        });
+        Board(middle);
+        Assert.Equal(new[] { 5, 6, 1 }, Saved["ContractBusyIds"].Values<int>());
+        Assert.Same(FarmController.Instance.Quests[3], FarmController.Instance.DummyQuests.GetChild(1).GetChild(0).GetComponent<FarmQuest>());
+        Board(save: Variant("save.json", s => s["ContractBusyIds"] = null));
+        Assert.Equal(3, Saved["ContractBusyIds"].Values<int>().Distinct().Count());
+    }
+
+    [Fact]
     public void CardOpensTheBriefingAfterADelayWithTheContractsFigures()
     {
         var host = Board();
@@ -157,10 +175,10 @@ public class GameTests
     {
         var host = Board();
         OpenCard(host, 11);
-        string Icon(int card) => Host.Find("Car" + card).transform.GetChild(0).GetComponent<Image>().sprite.name;
-        Assert.Equal("Cars/Icons/sedan", Icon(1));
-        Assert.Equal("On contract", Host.Find("Car2").transform.GetChild(2).GetComponent<Text>().text);
-        Assert.Contains("can't be pressed", host.Run("click Car2"));
+        Assert.Equal("Cars/Icons/hatchback", Icon(1));
+        Assert.Equal("On contract", Host.Find("Car3").transform.GetChild(2).GetComponent<Text>().text);
+        Assert.Contains("can't be pressed", host.Run("click Car3"));
+        host.Run("click Next");
         host.Run("click Next");
         Assert.Equal(("Cars/Icons/coupe", "Cars/Icons/roadster"), (Icon(1), Icon(3)));
         host.Run("click Next");
@@ -177,6 +195,17 @@ public class GameTests
         Assert.Equal(new[] { 2 }, FarmController.Instance.CarSelector.ChoiseCars);
         Assert.Equal("empty", Host.Find("Choice2").transform.GetChild(0).GetComponent<Image>().sprite.name);
         Assert.False(Host.Find("Start").GetComponent<Button>().interactable);
+    }
+
+    [Fact]
+    public void FewerThanThreeCarsFillTheFirstCardsOnly()
+    {
+        var host = Board(save: Variant("save.json", s => { foreach (var car in new[] { 2, 3, 4, 5 }) s["CarsFixed"]["car_" + car]["RentType"] = "NONE"; }));
+        OpenCard(host, 11);
+        Assert.Equal(("Cars/Icons/hatchback", null), (Icon(1), Icon(2)));
+        host.Run("click Car2");
+        host.Run("click Car1");
+        Assert.Equal(new[] { 1 }, FarmController.Instance.CarSelector.ChoiseCars);
     }
 
     [Fact]
@@ -204,6 +233,7 @@ public class GameTests
         Assert.Equal(25, Player.ContractFuel);
         Assert.False(Player.CarsFixed["car_2"].IsContract);
         Assert.False(Player.ContractInProgressCars.ContainsKey("11"));
+        Assert.DoesNotContain("Loading...", host.Show());
     }
 
     [Fact]
@@ -219,7 +249,9 @@ public class GameTests
         host.Run("click Next");
         Assert.Equal("Last free car", Host.Find("Car3").transform.GetChild(2).GetComponent<Text>().text);
         Assert.Equal("Keep one free car to drive.", Text("Attention"));
-        Assert.Contains("Cars: 3/3", host.Show());
+        var screen = host.Show();
+        Assert.Contains("Cars: 3/3", screen);
+        Assert.Contains("Duration: 01:30:00", screen);
         Assert.False(Host.Find("Start").GetComponent<Button>().interactable);
     }
 
@@ -228,7 +260,7 @@ public class GameTests
     {
         var host = Board();
         OpenCard(host, 11);
-        host.Run("click Car1");
+        host.Run("click Car2");
         host.Run("click Next");
         host.Run("click Next");
         host.Run("click Car3");
@@ -241,12 +273,19 @@ public class GameTests
     {
         var host = Board();
         OpenCard(host, 11);
+        host.Run("click Car1");
         host.Run("click Switch");
         host.Run("click Buy");
         host.Run("wait 1");
         Assert.Equal(1000, Player.Money);
         Assert.Equal(new[] { 21, 12, 13 }, FarmController.Instance.Ids);
         Assert.Equal(("800", "Cars: 0/2"), (Text("RewardValue"), Text("CarsCounter")));
+        Assert.Contains("can't be pressed", host.Run("click Choice1"));
+        // The second switch from here finds no spare left, and the server refuses it.
+        for (int i = 0; i < 2; i++)
+            foreach (var command in new[] { "click Switch", "click Buy", "wait 1" })
+                host.Run(command);
+        Assert.DoesNotContain("Loading...", host.Show());
     }
 
     [Fact]

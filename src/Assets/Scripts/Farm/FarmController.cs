@@ -230,7 +230,8 @@ namespace Farm.Code
         
         /// <summary>
         /// Builds the board from fresh data; a null data does nothing. Slot i of BusyIds belongs to
-        /// contract i, and the list is saved back to the profile at the end.
+        /// contract i; the list is a copy of the profile's and is saved back to it at the end,
+        /// without the slots of completed contracts.
         /// </summary>
         public void Initialize(ContractsGlobalData data)
         {
@@ -238,6 +239,7 @@ namespace Farm.Code
             ContractManager.Instance.ContractData = data;
             Ids = new int[data.UserData.Contracts.Length];
             List<int> IDsToRename = new List<int>();
+            List<int> FreedSlots = new List<int>();
             CompletedQuests = new List<ContractQuest>();
             if (ProfileData.Instance.PlayerData.ContractBusyIds == null)
             {
@@ -245,7 +247,7 @@ namespace Farm.Code
             }
             else
             {
-                BusyIds = ProfileData.Instance.PlayerData.ContractBusyIds;
+                BusyIds = new List<int>(ProfileData.Instance.PlayerData.ContractBusyIds);
 
             }
 
@@ -345,8 +347,8 @@ namespace Farm.Code
                 else
                 {
                     Debug.Log(BusyIds[i] + " Rmove BusyId");
-                    BusyIds.Remove(i);
-                    ProfileData.Instance.PlayerData.ContractBusyIds.Remove(i);
+                    FreedSlots.Add(BusyIds[i]);
+                    ProfileData.Instance.PlayerData.ContractBusyIds?.Remove(BusyIds[i]);
                     IDsToRename.Add(Contracts[i].Id);
                     CompletedQuests.Add(Contracts[i]);
                 }
@@ -363,6 +365,8 @@ namespace Farm.Code
             {
                 FirebaseController.RemoveCompletedContracts(TakeContractReward, IDsToRename.ToArray());
             }
+            // Freed slots are dropped only now, so that BusyIds[i] stays contract i's slot in the loop.
+            BusyIds.RemoveAll(FreedSlots.Contains);
             ProfileData.Instance.PlayerData.ContractBusyIds = BusyIds;
             JsonManager.Serialize(true);
         }
