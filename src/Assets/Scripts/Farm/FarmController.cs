@@ -54,7 +54,7 @@ namespace Farm.Code
         public Transform DummyQuests;
         public FarmQuest[] Quests;
         
-        private int[] DummyQuestID = new int[5];
+        private int[] DummyQuestID = new int[MaxContractCount];
         
         private ContractsGlobalData ContractsData;
         public MenuMaskTransformer MaskTransformer;
@@ -238,7 +238,7 @@ namespace Farm.Code
             if (data == null) return;
             ContractManager.Instance.ContractData = data;
             Ids = new int[data.UserData.Contracts.Length];
-            List<int> IDsToRename = new List<int>();
+            List<int> IDsToRemove = new List<int>();
             List<int> FreedSlots = new List<int>();
             CompletedQuests = new List<ContractQuest>();
             if (ProfileData.Instance.PlayerData.ContractBusyIds == null)
@@ -305,11 +305,11 @@ namespace Farm.Code
                     
                     // Copy of i so each button's lambda captures its own index rather than the
                     // loop variable's final value.
-                    int temp = i;
+                    int contractIndex = i;
                     Quests[i]._quest.ContractButton.onClick.AddListener(() =>
                     {
                         LoadingOverlay.Show();
-                        OnClick_Contract(data, temp);
+                        OnClick_Contract(data, contractIndex);
                     });
                     switch (Contracts[i]._state)
                     {
@@ -328,16 +328,13 @@ namespace Farm.Code
                         case ContractState.InProgress:
                             
                             Quests[i]._quest.StateText.text = Localizator.Get("contract_in_progress");
-                            TimeSpan startTime = TimeSpan.FromMilliseconds(Contracts[i]._launchTime);
                             long endTime = Contracts[i]._launchTime + Contracts[i].TimeToComplete * 1000;
                             
                             long currentTime = (endTime - data.NowTime) / 1000;
                             
                             // Remaining seconds are cast to int for the TimeSpan constructor, so
                             // the same milliseconds-to-seconds conversion applies as above.
-                            TimeSpan nowTime = new TimeSpan(0,0,(int)currentTime);
-                            
-                            TimeQuest[i] = nowTime;
+                            TimeQuest[i] = new TimeSpan(0,0,(int)currentTime);
                             Quests[i]._quest.TimeText.text = TimeQuest[i].ToString();
                             break;
                     }
@@ -349,7 +346,7 @@ namespace Farm.Code
                     Debug.Log(BusyIds[i] + " Rmove BusyId");
                     FreedSlots.Add(BusyIds[i]);
                     ProfileData.Instance.PlayerData.ContractBusyIds?.Remove(BusyIds[i]);
-                    IDsToRename.Add(Contracts[i].Id);
+                    IDsToRemove.Add(Contracts[i].Id);
                     CompletedQuests.Add(Contracts[i]);
                 }
                 
@@ -361,9 +358,9 @@ namespace Farm.Code
 
             // Completed contracts are removed remotely only if any exist; rewards follow in
             // TakeContractReward.
-            if (IDsToRename.Count > 0)
+            if (IDsToRemove.Count > 0)
             {
-                FirebaseController.RemoveCompletedContracts(TakeContractReward, IDsToRename.ToArray());
+                FirebaseController.RemoveCompletedContracts(TakeContractReward, IDsToRemove.ToArray());
             }
             // Freed slots are dropped only now, so that BusyIds[i] stays contract i's slot in the loop.
             BusyIds.RemoveAll(FreedSlots.Contains);
