@@ -408,12 +408,12 @@ public class ContractCarSelector : MonoBehaviour
                 // instead.
                 ChoiseCars = new List<int>();
 
-                Dictionary<string, int[]> dickt = ProfileData.Instance.PlayerData.ContractInProgressCars;
-                if (dickt.ContainsKey(quest.Id.ToString()))
+                Dictionary<string, int[]> inProgressCars = ProfileData.Instance.PlayerData.ContractInProgressCars;
+                if (inProgressCars.ContainsKey(quest.Id.ToString()))
                 {
-                    for (int i = 0; i < dickt[quest.Id.ToString()].Length; i++)
+                    for (int i = 0; i < inProgressCars[quest.Id.ToString()].Length; i++)
                     {
-                        ChoiseCars.Add(dickt[quest.Id.ToString()][i]);
+                        ChoiseCars.Add(inProgressCars[quest.Id.ToString()][i]);
                     }
                 }
                 float rating = 0;
@@ -542,7 +542,6 @@ public class ContractCarSelector : MonoBehaviour
     {
         LoadingOverlay.Hide();
         GameManager.Instance.Purchase(CurrentQuest.ContractFuel, MoneyType.ContractFuel, MoneySource.Unknown);
-        ;
         Controller.OnClick_Contract(ContractManager.Instance.ContractData, ContractIndex);
         IsStart = false;
     }
@@ -585,7 +584,6 @@ public class ContractCarSelector : MonoBehaviour
     {
         LoadingOverlay.Hide();
         GameManager.Instance.Purchase(ContractManager.Instance.ContractData.PriceToSwitch.PriceCount, ContractManager.Instance.ContractData.PriceToSwitch.MoneyType, MoneySource.Unknown);
-        ;
         Controller.OnClick_Contract(ContractManager.Instance.ContractData, ContractIndex);
 
         int randomBriefing = Random.Range(1, 11);
