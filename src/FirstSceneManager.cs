@@ -95,11 +95,11 @@ public class FirstSceneManager : MonoBehaviour
     private bool shouldShowRequestPermissionRationale()
     {
         Debug.Log("start shouldShowRequestPermissionRationale");
-        using var uc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        using var currentActivity = uc.GetStatic<AndroidJavaObject>("currentActivity");
+        using var unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using var currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-        using var up = new AndroidJavaClass("android.support.v4.app.ActivityCompat");
-        bool result = up.CallStatic<bool>("shouldShowRequestPermissionRationale", currentActivity, UniAndroidPermission.GetPermittionStr(AndroidPermission.READ_EXTERNAL_STORAGE));
+        using var activityCompat = new AndroidJavaClass("android.support.v4.app.ActivityCompat");
+        bool result = activityCompat.CallStatic<bool>("shouldShowRequestPermissionRationale", currentActivity, UniAndroidPermission.GetPermittionStr(AndroidPermission.READ_EXTERNAL_STORAGE));
 
         Debug.Log("shouldShowRequestPermissionRationale resul=" + result);
         return result;
